@@ -33,13 +33,13 @@ public class ProgramTests
             process.BeginOutputReadLine();
         }
 
-        // Reads lines up to the first that starts with the given text, and returns it.
-        public string ReadUntil(string start)
+        // Reads lines up to the first that starts with the given text.
+        public void ReadUntil(string start)
         {
             string line;
             while (lines.TryTake(out line, Wait))
             {
-                if (line.StartsWith(start)) return line;
+                if (line.StartsWith(start)) return;
             }
             throw new Exception("no line starting with " + start);
         }
