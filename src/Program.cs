@@ -51,10 +51,10 @@ namespace HellowWCF1
                     try
                     {
                         p.Start(); // プログラムを実行する
-                        string message = "";
                         p.WaitForExit();
+                        var failed = p.ExitCode != 0;
                         p.Close();
-                        if (message.IndexOf("エラー") > 0)
+                        if (failed)
                         {
                             Console.WriteLine("失敗しました。Enterキーを押すと、サービスが停止されますので、調査してください。");
                             Console.ReadLine();
