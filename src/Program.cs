@@ -37,6 +37,7 @@ namespace HellowWCF1
                 }
                 catch (AddressAccessDeniedException ex)
                 {
+                    sh.Abort();
                     String uname = Environment.UserName;
                     Console.WriteLine("エラー：" + ex.Message);
                     Console.WriteLine("対策：管理者権限で、netsh http add urlacl url=http://+:8000/ user=" + uname + " を実行");
@@ -76,6 +77,7 @@ namespace HellowWCF1
 
                 catch (Exception ex)
                 {
+                    sh.Abort();
                     Console.WriteLine("エラー：" + ex.Message);
                     Console.WriteLine("Enterキーを押すと、サービスが停止されます。");
                     Console.ReadLine();

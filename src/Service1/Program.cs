@@ -51,6 +51,7 @@ namespace Syredor.Sample.WCF
                 }
                 catch (AddressAccessDeniedException adae)
                 {
+                    sh.Abort();
                     string user = Environment.UserName;
 
                     Console.WriteLine("エラー：" + adae.Message);
@@ -91,6 +92,7 @@ namespace Syredor.Sample.WCF
                 }
                 catch(Exception e)
                 {
+                    sh.Abort();
                     Console.WriteLine("エラー：" + e.Message);
                     Console.WriteLine("Enterキーを押すと、サービスが停止されます。");
                     Console.ReadLine();
