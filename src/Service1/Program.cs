@@ -13,7 +13,7 @@ namespace Syredor.Sample.WCF
         static void Main(string[] args)
         {
             // サービスの情報を取得
-            var baseAddress = new Uri(global::Syredor.Sample.WCF.Properties.Settings.Default.baseAddr);
+            var baseAddress = new Uri(Properties.Settings.Default.baseAddr);
 
             //ホストを生成
             using (var sh = new ServiceHost(typeof(Service1), baseAddress))
